@@ -2,23 +2,47 @@ using Dashi.Pages;
 using DSkin.Forms;
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Dashi.Tests
 {
-    public class PageTests
+    public partial class PageTests : IDisposable
     {
         private readonly MiniBlinkBrowser browser = new MiniBlinkBrowser();
         private readonly string orders = Path.Combine(Global.getdir, "论文查重订单");
+        private readonly OrderServer.Server server;
 
         public PageTests()
         {
+            string url;
+            server = Start(out url);
+            Global.getzxurl = url;
+            Tools.ossurl = url + "oss/";
             Directory.CreateDirectory(orders);
             Environment.CurrentDirectory = Global.getdir;
             Global.getcctype = "cnki-qk";
             Global.getuid = "10001";
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        /// <summary>Starts a stand-in server on a free loopback port.</summary>
+        private static OrderServer.Server Start(out string url)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            OrderServer.Server server = new OrderServer.Server(url);
+            server.Start();
+            return server;
         }
 
         private T Bind<T>(T page) where T : DSkin.DirectUI.MiniBlinkPage
