@@ -161,15 +161,16 @@ namespace OrderServer
         // Non-blank characters of the paper's text: a .docx's text runs, any other file read as UTF-8.
         private static int Count(string name, byte[] data)
         {
-            string text = Encoding.UTF8.GetString(data);
-            if (name.EndsWith(".docx", StringComparison.OrdinalIgnoreCase))
+            if (!name.EndsWith(".docx", StringComparison.OrdinalIgnoreCase))
             {
-                using (ZipArchive zip = new ZipArchive(new MemoryStream(data)))
-                using (Stream xml = zip.GetEntry("word/document.xml").Open())
-                {
-                    XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
-                    text = string.Concat(XDocument.Load(xml).Descendants(w + "t").Select(t => t.Value));
-                }
+                return Encoding.UTF8.GetString(data).Count(c => !char.IsWhiteSpace(c));
+            }
+            string text;
+            using (ZipArchive zip = new ZipArchive(new MemoryStream(data)))
+            using (Stream xml = zip.GetEntry("word/document.xml").Open())
+            {
+                XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+                text = string.Concat(XDocument.Load(xml).Descendants(w + "t").Select(t => t.Value));
             }
             return text.Count(c => !char.IsWhiteSpace(c));
         }
