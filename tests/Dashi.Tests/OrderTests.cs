@@ -57,6 +57,8 @@ namespace Dashi.Tests
             Tools.ossurl = Global.getzxurl + "nobucket/";
             Assert.Equal(new[] { "OSS上传论文失败！" }, Check(Paper("abc")).Messages);
 
+            // Order codes count seconds: another uid keeps this paper's name apart from the first one's.
+            Global.getuid = "10002";
             string url;
             OrderServer.Server bucket = Start(out url);
             Tools.ossurl = url + "oss/";

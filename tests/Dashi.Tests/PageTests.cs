@@ -82,7 +82,7 @@ namespace Dashi.Tests
             ccupload page = Bind(new ccupload());
             string paper = Path.GetTempFileName() + ".docx";
             File.WriteAllText(paper, "");
-            using (User user = new User { Choose = form => User.ChooseFile(form, paper) })
+            using (new User { Choose = form => User.ChooseFile(form, paper) })
             {
                 page.homeselect();
             }
