@@ -26,7 +26,8 @@ namespace Dashi.Pages
                 //获取修改进度
                 int bi = getxgprogress(bill);
                 // Only 100 opens the revision page. 0 means the order is unknown, 1 means it is
-                // unpaid, and any value from 5 to 99 is shown as a percentage.
+                // unpaid, -1 means no progress came back, and any value from 5 to 99 is shown as a
+                // percentage.
                 if (bi == 100)
                 {
                     Global.settrade_code(bill);
@@ -42,6 +43,10 @@ namespace Dashi.Pages
                     else if (bi == 1)
                     {
                         System.Windows.Forms.MessageBox.Show("此订单尚未付款！", "提示：");
+                    }
+                    else if (bi < 0)
+                    {
+                        System.Windows.Forms.MessageBox.Show("查询修改进度失败！", "提示：");
                     }
                     else
                     {
@@ -77,9 +82,12 @@ namespace Dashi.Pages
             {
                 bi = 1;
             }
+            else if (!Int32.TryParse(result, out bi))//网络异常或返回异常
+            {
+                bi = -1;
+            }
             else
             {
-                bi = Int32.Parse(result);
                 if (bi >= 100)//结果大于100修正为100
                 {
                     bi = 100;

@@ -83,9 +83,11 @@ namespace Dashi.Tests
             Global.settrade_code("");
             server.MarkPaid(trade, 120);
             page.ccfind(trade);
+            Global.getzxurl += "nosuch/";
+            page.ccfind(trade);
             user.Dispose();
 
-            Assert.Equal(new[] { "论文文字内容过短，请重新输入后提交！", "此订单不存在！", "此订单尚未付款！", "论文修改已完成 5% 请稍后重试！" }, user.Messages);
+            Assert.Equal(new[] { "论文文字内容过短，请重新输入后提交！", "此订单不存在！", "此订单尚未付款！", "论文修改已完成 5% 请稍后重试！", "查询修改进度失败！" }, user.Messages);
             Assert.Equal(trade, Global.trade_code);
             Assert.Equal(new[] { "gotopay()", "tozpxg()" }, browser.Scripts);
         }
