@@ -17,7 +17,7 @@ namespace Dashi
             browser.Bind(new Pages.desk());
             browser.Bind(new Pages.ccupload());
             browser.Bind(new Pages.ddcxzp());
-            browser.LoadUrl("file:///" + (Environment.CurrentDirectory + "\\Views\\desk.html").Replace("\\", "/"));
+            browser.LoadUrl("file:///" + (Global.getdir + "\\Views\\desk.html").Replace("\\", "/"));
             Application.Run(main);
         }
     }

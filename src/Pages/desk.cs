@@ -10,10 +10,9 @@ namespace Dashi.Pages
         [JSFunction]
         public void hometodo(String type)
         {
-            // Pages are resolved against the process working directory, not the executable folder,
-            // so launching from elsewhere breaks these links. An unknown type leaves url as the
+            // Pages are resolved against the executable folder. An unknown type leaves url as the
             // bare directory.
-            string url = System.Environment.CurrentDirectory;
+            string url = Global.getdir;
 
             if (type.Equals("senxg"))
             {
@@ -31,7 +30,7 @@ namespace Dashi.Pages
             System.Console.WriteLine(url);
             
 
-            InvokeJS("tourl('"+ url + "')");
+            InvokeJS("tourl('"+ url.Replace("'", "\\'") + "')");
 
             
         }

@@ -23,7 +23,6 @@ namespace Dashi.Tests
             Global.getzxurl = url;
             Tools.ossurl = url + "oss/";
             Directory.CreateDirectory(orders);
-            Environment.CurrentDirectory = Global.getdir;
             Global.getcctype = "cnki-qk";
             Global.getuid = "10001";
         }
@@ -55,6 +54,7 @@ namespace Dashi.Tests
         public void HometodoGoesToTheViewOfItsType()
         {
             desk page = Bind(new desk());
+            Environment.CurrentDirectory = Path.GetTempPath();
             page.hometodo("check");
             string url = "file:///" + (Global.getdir + "/Views/check.html").Replace("\\", "/");
             Assert.Equal("tourl('" + url + "')", browser.Scripts[0]);
