@@ -174,8 +174,8 @@ namespace Dashi.Pages
 
 
             //上传OOS
-            string extention = content.Substring(content.LastIndexOf(".") + 1, content.Length - content.LastIndexOf(".") - 1) + "";//拓展名
-            string filename = cccode + "." + extention;//文件名
+            string extension = content.Substring(content.LastIndexOf(".") + 1, content.Length - content.LastIndexOf(".") - 1) + "";//拓展名
+            string filename = cccode + "." + extension;//文件名
             System.Console.WriteLine(filename);
             ccfile = content;//待处理文件
             System.Console.WriteLine(ccfile);
@@ -184,37 +184,37 @@ namespace Dashi.Pages
             // code is kept even for failed uploads. The name uses the long date and the hour,
             // minute and second, so two orders of one type in the same second overwrite each
             // other.
-            string timestrss = System.DateTime.Now.ToLongDateString().ToString() + System.DateTime.Now.Hour.ToString() + "时" + System.DateTime.Now.Minute.ToString() + "分" + System.DateTime.Now.Second.ToString() + "秒";
-            string fname = Global.getcctype + "_" + timestrss + ".txt";
+            string timestr = System.DateTime.Now.ToLongDateString().ToString() + System.DateTime.Now.Hour.ToString() + "时" + System.DateTime.Now.Minute.ToString() + "分" + System.DateTime.Now.Second.ToString() + "秒";
+            string fname = Global.getcctype + "_" + timestr + ".txt";
             ccfile = Global.getdir + "\\论文查重订单\\" + fname;
 
             // The "论文查重订单" folder under Global.getdir must already exist, or StreamWriter throws
             // before the server is notified.
-            System.IO.StreamWriter jiqimawriter = new System.IO.StreamWriter(ccfile, false);//保存订单号至本地
-            jiqimawriter.WriteLine(cccode);//写入订单号
-            jiqimawriter.Close();//关闭
+            System.IO.StreamWriter orderwriter = new System.IO.StreamWriter(ccfile, false);//保存订单号至本地
+            orderwriter.WriteLine(cccode);//写入订单号
+            orderwriter.Close();//关闭
             //文件保存结束
             if (ok)//成功以后
             {
-                String ccoksss = "false";
-                RestClient ccore = new RestClient(Global.getzxurl);
-                RestRequest ccquest = new RestRequest("upload-cc-ok", Method.POST);
-                ccquest.AddParameter("type", "cnki");
-                ccquest.AddParameter("cctype", Global.getcctype);
-                ccquest.AddParameter("jiqima", Global.getjiqima);
-                ccquest.AddParameter("trade-code", cccode);
-                ccquest.AddParameter("filename", filename);
-                ccquest.AddParameter("title", title);
-                ccquest.AddParameter("author", author);
-                ccquest.AddParameter("end", "yes");
-                IRestResponse ccsponse = ccore.Execute(ccquest);
-                ccoksss = ccsponse.Content;
-                System.Console.Write("返回内容_upload-cc-ok：" + ccoksss);
+                String result = "false";
+                RestClient client = new RestClient(Global.getzxurl);
+                RestRequest request = new RestRequest("upload-cc-ok", Method.POST);
+                request.AddParameter("type", "cnki");
+                request.AddParameter("cctype", Global.getcctype);
+                request.AddParameter("jiqima", Global.getjiqima);
+                request.AddParameter("trade-code", cccode);
+                request.AddParameter("filename", filename);
+                request.AddParameter("title", title);
+                request.AddParameter("author", author);
+                request.AddParameter("end", "yes");
+                IRestResponse response = client.Execute(request);
+                result = response.Content;
+                System.Console.Write("返回内容_upload-cc-ok：" + result);
                 // The server is expected to answer with exactly "true"; any other body, including
                 // an empty one on a network failure, counts as a failed notification.
-                if (ccoksss.Equals("true"))//通知成功
+                if (result.Equals("true"))//通知成功
                 {
-                    int tryou = 0;
+                    int tries = 0;
                     // Polls at most 1000 times with a 2-second delay on "no", which comes to a
                     // little over half an hour before the loop ends. If the loop runs out, no
                     // message is shown; only the final Close dismisses the wait form.
@@ -223,23 +223,23 @@ namespace Dashi.Pages
 
                         //获取论文字数 start
                         {
-                            RestClient test201 = new RestClient(Global.getzxurl);
-                            RestRequest req201 = new RestRequest("get-cc-fee-2", Method.POST);
-                            req201.AddParameter("jiqima", Global.getjiqima);
-                            req201.AddParameter("ccid", cccode);
-                            req201.AddParameter("cctype", Global.getcctype);
-                            req201.AddParameter("trade_code", cccode);
-                            req201.AddParameter("end", "yes");
+                            RestClient feeclient = new RestClient(Global.getzxurl);
+                            RestRequest feerequest = new RestRequest("get-cc-fee-2", Method.POST);
+                            feerequest.AddParameter("jiqima", Global.getjiqima);
+                            feerequest.AddParameter("ccid", cccode);
+                            feerequest.AddParameter("cctype", Global.getcctype);
+                            feerequest.AddParameter("trade_code", cccode);
+                            feerequest.AddParameter("end", "yes");
 
-                            IRestResponse res201 = test201.Execute(req201);
-                            ccoksss = res201.Content;
-                            System.Console.WriteLine("response_wordsum.Content：" + ccoksss);
+                            IRestResponse feeresponse = feeclient.Execute(feerequest);
+                            result = feeresponse.Content;
+                            System.Console.WriteLine("response_wordsum.Content：" + result);
 
                             // The response is read as XML-like tags by text extraction. Only
                             // "error", "no" and "ok" are recognised, and any other status ends
                             // polling at once.
-                            String status = Tools.GetStr(ccoksss, "<status>", "</status>");
-                            String errorstr = Tools.GetStr(ccoksss, "<error>", "</error>");
+                            String status = Tools.GetStr(result, "<status>", "</status>");
+                            String errorstr = Tools.GetStr(result, "<error>", "</error>");
 
                             // On "error" the wait form stays open behind the message box until the
                             // Close after the if/else.
@@ -255,9 +255,9 @@ namespace Dashi.Pages
                             }
                             else if (status.Equals("ok"))
                             {
-                                String wordsum = Tools.GetStr(ccoksss, "<wordsum>", "</wordsum>");
-                                string ccfee = Tools.GetStr(ccoksss, "<ccfee>", "</ccfee>");
-                                string showfee = Tools.GetStr(ccoksss, "<showfee>", "</showfee>");
+                                String wordsum = Tools.GetStr(result, "<wordsum>", "</wordsum>");
+                                string ccfee = Tools.GetStr(result, "<ccfee>", "</ccfee>");
+                                string showfee = Tools.GetStr(result, "<showfee>", "</showfee>");
 
                                 // The fee, word count and display fee are stored globally before
                                 // gotopay() runs, so the payment page can read them.
@@ -274,9 +274,9 @@ namespace Dashi.Pages
                             else//未知结果退出
                             {
                                 wf.Close();
-                                // tryou is never incremented here, so this message always ends
+                                // tries is never incremented here, so this message always ends
                                 // with 0.
-                                System.Windows.Forms.MessageBox.Show("获取论文字数失败！\n\r\n\r" + tryou, "提示：");
+                                System.Windows.Forms.MessageBox.Show("获取论文字数失败！\n\r\n\r" + tries, "提示：");
                                 break;
                             }
 
@@ -287,7 +287,7 @@ namespace Dashi.Pages
                 else//通知失败 
                 {
                     wf.Close();
-                    System.Windows.Forms.MessageBox.Show("上传论文信息失败！ --" + ccoksss);
+                    System.Windows.Forms.MessageBox.Show("上传论文信息失败！ --" + result);
                 }
 
             }
