@@ -26,7 +26,6 @@ namespace Dashi.Pages
         private string SelectPath()
         {
             string path = "";
-            string name = "";
             var openFileDialog = new OpenFileDialog();
             openFileDialog.Title = "选择需要检测的论文";
             openFileDialog.InitialDirectory = "c:\\";
@@ -37,7 +36,6 @@ namespace Dashi.Pages
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 path = System.IO.Path.GetFullPath(openFileDialog.FileName); //如果need 文件名 去GetFileName，不需要路径
-                name = System.IO.Path.GetFileNameWithoutExtension(openFileDialog.FileName);
             }
             // Backslashes are doubled because the path travels through the page as text and comes
             // back to check() as content; a single backslash could be read as an escape on the
@@ -162,9 +160,7 @@ namespace Dashi.Pages
 
             System.Console.WriteLine("标题：" + title);
             String cccode = "";//订单号
-            String cctitle = title;//订单题目
             String ccfile = "";//上传文件路径
-            String cctype = Global.getcctype;//检测类型
 
 
             //生成订单号
@@ -173,8 +169,8 @@ namespace Dashi.Pages
 
 
 
-            //上传OOS
-            string extension = content.Substring(content.LastIndexOf(".") + 1, content.Length - content.LastIndexOf(".") - 1) + "";//拓展名
+            //上传OSS
+            string extension = content.Substring(content.LastIndexOf(".") + 1, content.Length - content.LastIndexOf(".") - 1);//拓展名
             string filename = cccode + "." + extension;//文件名
             System.Console.WriteLine(filename);
             ccfile = content;//待处理文件
@@ -184,7 +180,7 @@ namespace Dashi.Pages
             // code is kept even for failed uploads. The name uses the long date and the hour,
             // minute and second, so two orders of one type in the same second overwrite each
             // other.
-            string timestr = System.DateTime.Now.ToLongDateString().ToString() + System.DateTime.Now.Hour.ToString() + "时" + System.DateTime.Now.Minute.ToString() + "分" + System.DateTime.Now.Second.ToString() + "秒";
+            string timestr = System.DateTime.Now.ToLongDateString() + System.DateTime.Now.Hour.ToString() + "时" + System.DateTime.Now.Minute.ToString() + "分" + System.DateTime.Now.Second.ToString() + "秒";
             string fname = Global.getcctype + "_" + timestr + ".txt";
             ccfile = Global.getdir + "\\论文查重订单\\" + fname;
 
