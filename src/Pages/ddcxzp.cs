@@ -65,12 +65,12 @@ namespace Dashi.Pages
         //获得修改进度
         private int getxgprogress(string trade_code)
         {
-            RestClient test = new RestClient(Global.getzxurl);
+            RestClient client = new RestClient(Global.getzxurl);
             RestRequest req = new RestRequest("get-task-result", Method.POST);
             req.AddParameter("jiqima", Global.getjiqima);
             req.AddParameter("trade_code", trade_code);
             req.AddParameter("end", "yes");
-            IRestResponse res = test.Execute(req);
+            IRestResponse res = client.Execute(req);
             string result = res.Content;
             System.Console.WriteLine("返回get-task-progress：" + result);
             int bi = 0;
